@@ -29,9 +29,8 @@ public class FadeController : MonoBehaviour {
 	}
 	
 	void OnGUI() {
-		if (FadingFlag) {
-			// Alpha moves by deltaTime per OnGUI call, and OnGUI can run several times a frame, so
-			// the fade may run faster than timeNeedToFade.
+		// OnGUI runs for several events a frame, so alpha moves on the repaint event alone.
+		if (FadingFlag && Event.current.type == EventType.Repaint) {
 			ColorAlpha += ColorDelta * Time.deltaTime;
 			float a = Mathf.Clamp01(ColorAlpha);
 			// The fade ends on the call where alpha would leave 0..1, and alpha is snapped to that

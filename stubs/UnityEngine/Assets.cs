@@ -126,14 +126,24 @@ namespace UnityEngine {
 		public Rect pixelInset;
 	}
 
+	public enum EventType { MouseDown, Repaint, Layout }
+
+	/// <summary>
+	/// The GUI event that OnGUI is handling.
+	/// </summary>
+	public class Event {
+		public static Event current;
+		public EventType type;
+	}
+
 	public static class GUI {
 		public static Color color = Color.white;
 
 		/// <summary>
-		/// Pressed by a click inside the rect, which is measured from the top-left.
+		/// Pressed by the click event inside the rect, which is measured from the top-left.
 		/// </summary>
 		public static bool Button(Rect position, string text, GUIStyle style) {
-			return Input.GetMouseButtonDown(0) && position.Contains(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
+			return Event.current.type == EventType.MouseDown && position.Contains(Input.mousePosition.x, Screen.height - Input.mousePosition.y);
 		}
 
 		public static void DrawTexture(Rect position, Texture image) {

@@ -39,8 +39,8 @@ namespace UnityEngine {
 		}
 
 		/// <summary>
-		/// One frame in Unity's order: Start, physics, Update, coroutines, animations, OnGUI, then a
-		/// scene load that was asked for.
+		/// One frame in Unity's order: Start, physics, Update, coroutines, animations, OnGUI once for
+		/// each GUI event (layout, a click, repaint), then a scene load that was asked for.
 		/// </summary>
 		public static void Frame(float seconds) {
 			frameCount++;
@@ -61,7 +61,11 @@ namespace UnityEngine {
 			}
 			foreach (Animation a in Active<Animation>())
 				a.Advance();
-			Call("OnGUI");
+			foreach (EventType type in new[] { EventType.Layout, EventType.MouseDown, EventType.Repaint }) {
+				Event.current = new Event { type = type };
+				if (type != EventType.MouseDown || Input.mouseDown)
+					Call("OnGUI");
+			}
 			Input.Clear();
 			if (pendingScene != null)
 				Load();
