@@ -349,9 +349,9 @@ public class ModelScript : MonoBehaviour {
 				LowPassValue.x = driftMax;
 			move.x -= LowPassValue.x * driftSpeedPercent;
 		}
-		else if ( LowPassValue.x < -driftSet && LowPassValue.x > -driftMax ) {
+		else if ( LowPassValue.x < -driftSet ) {
 			if (driftMax < -LowPassValue.x )
-				LowPassValue.x = driftMax;
+				LowPassValue.x = -driftMax;
 			move.x -= LowPassValue.x * driftSpeedPercent;
 		}
 		else {
@@ -365,7 +365,7 @@ public class ModelScript : MonoBehaviour {
 		}
 		else if ( LowPassValue.y < -driftSet ) {
 			if (driftMax < -LowPassValue.y )
-				LowPassValue.y = driftMax;
+				LowPassValue.y = -driftMax;
 			move.z -= LowPassValue.y * driftSpeedPercent;
 		}
 		else {
@@ -477,7 +477,7 @@ public class ModelScript : MonoBehaviour {
 
 		// Pose Animation
 		if (modelAnimation[ModelNum].IsPlaying("jump_up3"))
-			modelObject[ModelNum].transform.rotation = new Quaternion(0f, 0f, 0f, 0f);
+			modelObject[ModelNum].transform.rotation = Quaternion.identity;
 		modelAnimation[ModelNum].Play(PoseAnimation);
 		modelAnimation[ModelNum].CrossFadeQueued(RecoveryAnimation);
 

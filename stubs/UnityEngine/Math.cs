@@ -57,6 +57,8 @@ namespace UnityEngine {
 			this.w = w;
 		}
 
+		public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+
 		/// <summary>
 		/// Degrees about z, then x, then y.
 		/// </summary>
