@@ -419,9 +419,8 @@ public class ModelScript : MonoBehaviour {
 			return;
 
 		// Seconds until the peak. The pose triggers within one second of the top, once per jump.
-		float CurrentHeight = -( rigidbody.velocity.y / Physics.gravity.y);
-		float hoge = 1.0f;
-		if (CurrentHeight > hoge)
+		float TimeToPeak = -( rigidbody.velocity.y / Physics.gravity.y);
+		if (TimeToPeak > 1.0f)
 			return;
 		
 		string PoseAnimation = "00_jump_pose";
