@@ -426,7 +426,7 @@ public class ModelScript : MonoBehaviour {
 		string PoseAnimation = "00_jump_pose";
 		int FaceTextureIndex = 0;
 		int VoiceIndex = -1;
-		string[] Collection = { "09_jump_pose",
+		string[] PoseCollection = { "09_jump_pose",
 			"08_jump_pose",
 			"07_jump_pose",
 			"18_jump_pose",
@@ -447,29 +447,29 @@ public class ModelScript : MonoBehaviour {
 			"02_jump_pose",
 			"01_jump_pose",
 			"00_jump_pose" };
-		int[] TCollection = { 5, 5, 5, 4, 4, 4, 4, 3, 2, 3, 2, 3, 2, 3, 2, 1, 3, 2, 2, 1, 0 };
-		int[] ICollection = { 20, 19, 18, 17, 16, 15, 14, 13, 12, 11, 10, 9, 8, 7, 6, 5, 4, 3, 2, 1, 0, -1 };
+		int[] FaceTextureCollection = { 5, 5, 5, 4, 4, 4, 4, 3, 2, 3, 2, 3, 2, 3, 2, 1, 3, 2, 2, 1, 0 };
+		int[] VoiceCollection = { 20, 19, 18, 17, 16, 15, 14, 13, 12, 11, 10, 9, 8, 7, 6, 5, 4, 3, 2, 1, 0, -1 };
 		int[] HeightCollection = { 9500, 9000, 8500, 8000, 7500, 7000, 6000, 5500, 5000, 4500, 4000, 3500, 3000, 2500, 2000, 1500, 1000, 650, 300 };
 		// Arrays are ordered from the highest height down, and the first threshold below the peak
 		// wins. Below 300 m the pose is 00 with no voice.
 		for (int i = 0; i < HeightCollection.Length; i++) {
 			if (HeightCollection[i] < ArrivalHeight) {
-				PoseAnimation = Collection[i];
-				FaceTextureIndex = TCollection[i];
-				VoiceIndex = ICollection[i];
+				PoseAnimation = PoseCollection[i];
+				FaceTextureIndex = FaceTextureCollection[i];
+				VoiceIndex = VoiceCollection[i];
 				break;
 			}
 		}
 
 		string RecoveryAnimation = "A_jump_down";
 		int RecoveryIndex = 0;
-		string[] RCollection = { "C_jump_down2", "C_jump_down", "B_jump_down2", "B_jump_down", "A_jump_down2", "A_jump_down" };
-		int[] ICollection2 = { 5, 4, 3, 0, 0, 0 };
-		int[] HeightCollection2 = { 8500, 6500, 5000, 2500, 1000 };
-		for (int i = 0; i < HeightCollection2.Length; i++) {
-			if (HeightCollection2[i] < ArrivalHeight) {
-				RecoveryAnimation = RCollection[i];
-				RecoveryIndex = ICollection2[i];
+		string[] RecoveryCollection = { "C_jump_down2", "C_jump_down", "B_jump_down2", "B_jump_down", "A_jump_down2", "A_jump_down" };
+		int[] RecoveryFaceCollection = { 5, 4, 3, 0, 0, 0 };
+		int[] RecoveryHeightCollection = { 8500, 6500, 5000, 2500, 1000 };
+		for (int i = 0; i < RecoveryHeightCollection.Length; i++) {
+			if (RecoveryHeightCollection[i] < ArrivalHeight) {
+				RecoveryAnimation = RecoveryCollection[i];
+				RecoveryIndex = RecoveryFaceCollection[i];
 				break;
 			}
 		}
