@@ -242,7 +242,7 @@ public class ModelScript : MonoBehaviour {
 			}
 
 			// Fall
-			if (ObjPosition.y < -0.0f) {
+			if (ObjPosition.y < 0.0f) {
 				Fall = true;
 				gui.SetActiveGui("");
 				gui.SetActiveMessage("");
