@@ -67,7 +67,7 @@ public class ResultScript : MonoBehaviour {
 			rankGui[i].guiTexture.pixelInset = new Rect((WindowWidth - 180f * GuiSize) / 2.0f, (WindowHeight + 62f * GuiSize) / 2.0f - i * 45 * GuiSize, 32f * GuiSize, 14f * GuiSize);
 		}
 		// After the loop i equals 5, the extra text for the latest score.
-		scoreText[i].font = sizeLargeBlue[(int)FontNum];
+		scoreText[i].font = sizeLargeBlue[FontNum];
 		scoreText[i].guiText.pixelOffset = new Vector2((WindowWidth + 160f * GuiSize) / 2.0f, (WindowHeight + 290f * GuiSize) / 2.0f);
 		
 		// The two buttons sit side by side, 73 scaled pixels plus 10 either side of center, at 90%
@@ -147,10 +147,10 @@ public class ResultScript : MonoBehaviour {
 		
 		for (int i = 0; i < ScoreName.Length; i++) {
 			PlayerPrefs.SetFloat(ScoreName[i], scores[i]);
-			scoreText[i].font = sizeBlue[(int)FontNum];
+			scoreText[i].font = sizeBlue[FontNum];
 			// Highlights slots holding the new score. Equal older scores are highlighted too.
 			if (Mathf.Approximately(scores[i], score)) {
-				scoreText[i].font = sizeGold[(int)FontNum];
+				scoreText[i].font = sizeGold[FontNum];
 				rankGui[i].texture = rankTexture[i];
 				meterGui[i].texture = meterTexture;
 			}
